@@ -205,7 +205,7 @@ public class FacebookManager : MonoBehaviour
 		{
 			if (result.Error != null)
 			{
-				if( CurrentUser.Position < position )
+				if( UserInTop && CurrentUser.RealPosition < position )
 				{
 					TopPlayers[position - 1].Texture = DefaultTexture;
 					_PicturesLoaded = true;
@@ -370,7 +370,7 @@ public class FacebookManager : MonoBehaviour
 	{
 		if( tex != null )
 		{
-			if( CurrentUser.RealPosition < position )
+			if( UserInTop && CurrentUser.RealPosition < position )
 			{
 				TopPlayers[position - 1].Texture = tex;
 				_PicturesLoaded = true;
@@ -384,7 +384,7 @@ public class FacebookManager : MonoBehaviour
 		}
 		else
 		{
-			if( CurrentUser.Position < position )
+			if( UserInTop && CurrentUser.RealPosition < position )
 			{
 				TopPlayers[position - 1].Texture = DefaultTexture;
 				_PicturesLoaded = true;
