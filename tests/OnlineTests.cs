@@ -101,11 +101,7 @@ public class OnlineTests : IDisposable
 	public void TheEndOfARoundSavesABetterScoreToTheServerAndTheProfile()
 	{
 		Play.New();
-		FacebookManager facebook = LogIn();
-		Play.Run("click OnClickPlayIgnoreTutorial", "wait 2.1");
-		Play.Game.totalScore = 700;
-		Play.Game.playerHealth = 0;
-		Play.Run("wait 0.1");
+		FacebookManager facebook = FailARoundWith(700);
 		Assert.Equal("700", facebook.CurrentUser.Score);
 		Assert.Contains("#1001#http://graph.example/1001/picture.jpg#Local Player#Springfield#Freedonia#700#", Server("get.php?st=t&size=20"));
 		string profile = null;
@@ -113,13 +109,19 @@ public class OnlineTests : IDisposable
 		Assert.Equal("700", facebook.DeserializeScores(profile));
 
 		Play.Run("click OnClickRepeat", "wait 0.1");
-		facebook = LogIn();
-		Play.Run("click OnClickPlayIgnoreTutorial", "wait 2.1");
-		Play.Game.totalScore = 300;
-		Play.Game.playerHealth = 0;
-		Play.Run("wait 0.1");
+		facebook = FailARoundWith(300);
 		Assert.Equal("700", facebook.CurrentUser.Score);
 		Assert.Contains("#700#", Server("get.php?st=t&size=20"));
+	}
+
+	static FacebookManager FailARoundWith(int score)
+	{
+		FacebookManager facebook = LogIn();
+		Play.Run("click OnClickPlayIgnoreTutorial", "wait 2.1");
+		Play.Game.totalScore = score;
+		Play.Game.playerHealth = 0;
+		Play.Run("wait 0.1");
+		return facebook;
 	}
 
 	[Fact]
