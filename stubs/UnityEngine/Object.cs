@@ -213,7 +213,6 @@ namespace UnityEngine
 			}
 		}
 
-		public int childCount { get { return children.Count; } }
 		public Transform GetChild(int index) { return children[index]; }
 		public Transform Find(string childName) { return children.FirstOrDefault(c => c.name == childName); }
 		public Transform FindChild(string childName) { return Find(childName); }
