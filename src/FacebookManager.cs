@@ -134,8 +134,8 @@ public class FacebookManager : MonoBehaviour
 		if( index == -1 ) return string.Empty;
 		picture = result.Remove(0, index + 7);
 		picture = picture.Replace(@"\/", @"/");
-		index = picture.IndexOf(".jpg\"");
-		picture = picture.Remove(index + 4);
+		index = picture.IndexOf("\"");
+		picture = picture.Remove(index);
 		Debug.Log(picture);
 		return picture;
 	}
@@ -152,7 +152,7 @@ public class FacebookManager : MonoBehaviour
 		}
 		location = result.Remove(0, index);
 		location = location.Remove(0, location.IndexOf("\"name\":") + 8);
-		location = location.Remove(location.Length - 3, 3);
+		location = location.Remove(location.IndexOf("\""));
 		city = Replace(location.Remove(location.IndexOf(",")));
 		country = Replace(location.Remove(0, location.IndexOf(",") + 2));
 		Debug.Log(city + " " + country);
@@ -205,7 +205,11 @@ public class FacebookManager : MonoBehaviour
 		{
 			if (result.Error != null)
 			{
-				if( UserInTop && CurrentUser.RealPosition < position )
+				if( position == -1 )
+				{
+					callback(DefaultTexture, position);
+				}
+				else if( UserInTop && CurrentUser.RealPosition < position )
 				{
 					TopPlayers[position - 1].Texture = DefaultTexture;
 					_PicturesLoaded = true;

@@ -18,7 +18,7 @@ public class ScrollBackground : MonoBehaviour
 		
 		// The child sits one tile to the right. The strip starts at minus its x and moves right,
 		// and on passing 0 it jumps back, so the child fills the spot the parent left.
-		threshold = transform.GetChild(0).position.x * -1;
+		threshold = transform.GetChild(0).localPosition.x * -1;
 		
 		
 		scrollPosX = threshold;

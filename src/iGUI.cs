@@ -264,9 +264,7 @@ public class iGUI : MonoBehaviour
                     timer += Time.deltaTime;
 
                     TimeMin.text = string.Format("{0:00}", Mathf.FloorToInt(timer / 60));
-                    // Seconds are formatted from a float, so {0:00} rounds: 59.6 shows as "60"
-                    // while minutes still floor to the previous value.
-                    TimeSec.text = string.Format("{0:00}", timer % 60);
+                    TimeSec.text = string.Format("{0:00}", Mathf.FloorToInt(timer % 60));
 
                     UpdateScore();
                     UpdateHealth();
@@ -313,6 +311,7 @@ public class iGUI : MonoBehaviour
 
     private void ShowFail()
     {
+        if (game.berserkerDuration > 0) BerserkerModeOff();
         PrepareMode();
 
         NGUITools.SetActive(FailScreen, true);
@@ -324,6 +323,7 @@ public class iGUI : MonoBehaviour
 
     private void ShowVictory()
     {
+        if (game.berserkerDuration > 0) BerserkerModeOff();
         PrepareMode();
 
         NGUITools.SetActive(VictoryScreen, true);
@@ -824,9 +824,7 @@ public class iGUI : MonoBehaviour
         }
         obj.transform.parent = this.PlacesGrid.transform;
         obj.transform.localPosition = Vector3.zero;
-        // An all-zero quaternion is not a valid rotation; Unity treats it here as no rotation for
-        // the row.
-        obj.transform.localRotation = new Quaternion(0f, 0f, 0f, 0f);
+        obj.transform.localRotation = Quaternion.identity;
         obj.transform.localScale = Vector3.one;
         obj.name = player.Position.ToString();
         obj.GetComponent<PlaceClass>().Build(player.Name, player.Country, player.Score, player.Position.ToString(), player.Texture);

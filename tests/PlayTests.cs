@@ -229,15 +229,22 @@ public class PlayTests
 	}
 
 	[Fact]
-	public void NoHealthLeftFailsTheRoundWithTheScore()
+	public void NoHealthLeftFailsTheRoundWithTheScoreAndEndsRage()
 	{
 		Game game = Play.Round();
+		game.powerBarCharge = 1f;
+		Play.Run("wait 0.1");
+		Assert.Equal(0.8f, Time.timeScale);
 		game.totalScore = 1234;
 		game.playerHealth = 0;
 		Play.Run("wait 0.1");
 		Assert.Equal(GameState.Fail, game.status);
 		Assert.True(Play.Shown("Fail"));
 		Assert.Equal("no, seriously: 1234 pts", Play.Label("FailScore"));
+		Assert.Equal(1f, Time.timeScale);
+		Assert.Equal(Color.white, game.background.GetComponent<SpriteRenderer>().color);
+		Assert.StartsWith("Music", game.sfxMusic.clip.name);
+		Assert.False(Play.Shown("ProgressBar_Berserk/Loaded"));
 	}
 
 	[Fact]

@@ -64,17 +64,17 @@ public static class FB
 
 	static string PictureURL(string user) { return "http://graph.example/" + (user == "me" ? id : user) + "/picture.jpg"; }
 
-	// The location goes last, as FacebookManager reads it up to the end of the text.
+	// A JSON object has no set order; here the id comes last.
 	static string Profile()
 	{
 		var profile = new Dictionary<string, object>
 		{
-			["id"] = id,
 			["name"] = UserName,
 			["scores"] = new { data = score == null ? new object[0] : new object[] { new { score = score, application = new { name = AppName, id = AppId } } } },
 			["picture"] = new { data = new { url = PictureURL(id) } },
 		};
 		if (Location != null) profile["location"] = new { id = "0", name = Location };
+		profile["id"] = id;
 		return Json(profile);
 	}
 
