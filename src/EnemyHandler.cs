@@ -219,9 +219,9 @@ void ChangeSprite (CurrentState currentState) {
 		}
 		break;
 	default:
-		float randomDeath = Random.Range (0, Dead.Length);
+		int randomDeath = Random.Range (0, Dead.Length);
 		if (randomDeath > Dead.Length - 1) { randomDeath = Dead.Length - 1; }
-		nextSprite = Dead [Mathf.FloorToInt(randomDeath)];	
+		nextSprite = Dead [randomDeath];	
 		FadeOut();
 
 			// Particle effects,
@@ -248,7 +248,7 @@ void ChangeSprite (CurrentState currentState) {
 		ChangeSprite (CurrentState.Idle);
 
 		randomWaitForAttack = Random.Range (0.1f, 1.75f);
-		BlockingSkill += Mathf.FloorToInt ( game.stage / 3);
+		BlockingSkill += game.stage / 3;
 	}
 	// Update is called once per frame
 	void Update () {

@@ -169,8 +169,7 @@ public class FacebookManager : MonoBehaviour
 
 			if( splittedScores[i].Contains("Ninja Swipe") )
 			{
-				int tempScoreSeparationIndex = splittedScores[i].IndexOf("application");
-				tempScoreSeparationIndex = tempScoreSeparationIndex - 2;
+				int tempScoreSeparationIndex = splittedScores[i].IndexOf("application") - 2;
 				score = splittedScores[i].Remove(tempScoreSeparationIndex, splittedScores[i].Length - tempScoreSeparationIndex);
 				score = score.Remove(0,1);
 				break;

@@ -240,12 +240,10 @@ public class Game: MonoBehaviour
 			clickedLength += (Time.deltaTime / 2);
 			}else clickedLength += Time.deltaTime;
 			
-			Ray ray = new Ray ();
-			ray = Camera.main.ScreenPointToRay(Input.mousePosition);			
+			Ray ray = Camera.main.ScreenPointToRay(Input.mousePosition);			
 				
-			Vector3 teleportPos = new Vector3 ();
 			// Places the follower 9.5 units along the camera ray.
-			teleportPos = ray.origin + (ray.direction * distance);
+			Vector3 teleportPos = ray.origin + (ray.direction * distance);
 			clickFollow.transform.position = teleportPos;
 			
       currentRayPos = teleportPos;
@@ -253,8 +251,8 @@ public class Game: MonoBehaviour
 			// The swoosh plays only when the follower moved more than 0.5 units on x or y since
 			// the last frame.
 			float threshold = 0.5f;
-			bool xcheck = ( (currentRayPos.x - oldRayPos.x) > threshold) || ( (currentRayPos.x - oldRayPos.x) < threshold * -1) ? true : false;
-			bool ycheck = ( (currentRayPos.y - oldRayPos.y) > threshold) || ( (currentRayPos.y - oldRayPos.y) < threshold * -1) ? true : false;
+			bool xcheck = ( (currentRayPos.x - oldRayPos.x) > threshold) || ( (currentRayPos.x - oldRayPos.x) < threshold * -1);
+			bool ycheck = ( (currentRayPos.y - oldRayPos.y) > threshold) || ( (currentRayPos.y - oldRayPos.y) < threshold * -1);
 
 			if(xcheck || ycheck)
 			{			
@@ -330,7 +328,7 @@ public class Game: MonoBehaviour
 					if (randomPerc > 20)
 					{
 						//multiple enemy spawns
-						for (int i = (1+spawnBase), counter = 0; counter < i; counter++ )
+						for (int counter = 0; counter < 1 + spawnBase; counter++)
 						{
 							float randomX =  Random.Range(-5.0f , 5.0f);
 							float randomY =  Random.Range( -3.0f , 3.0f);
@@ -363,16 +361,13 @@ public class Game: MonoBehaviour
 	private void Spawn(float posx, float posy)
 	{
 
-			Vector3 tempSpawnPos = Vector3.zero;
-			tempSpawnPos.Set( posx , posy , 0);
 			// Picks 0 to stage, clamped to the last prefab.
 			int baseEnemy = Random.Range(0, stage+1);
 
 			if(baseEnemy > enemyList.Length - 1)
 				baseEnemy = enemyList.Length - 1 ;
 
-			GameObject thisEnemy  = enemyList[baseEnemy];
-			Instantiate(thisEnemy,tempSpawnPos,Quaternion.identity);
+			Instantiate(enemyList[baseEnemy], new Vector3(posx, posy, 0), Quaternion.identity);
 			
 			enemyHeadCount++;
 	}
