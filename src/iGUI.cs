@@ -587,8 +587,8 @@ public class iGUI : MonoBehaviour
         // Remembered so AmmendMultiKill can relabel the most recent popup; it becomes null once
         // that popup is destroyed.
         lastSpawnKill = spawnText;
-        // Integer Range excludes 8, so the index is 0..7 and stays within textsSpawn.
-        lastSpawnKill.text = textsSpawn[UnityEngine.Random.Range(0, 8)];
+        // Integer Range excludes the length, so the index stays within textsSpawn.
+        lastSpawnKill.text = textsSpawn[UnityEngine.Random.Range(0, textsSpawn.Length)];
 
         pointsText1.text = "+ " + points + " points";
         pointsText2.text = "+ " + points + " points";
