@@ -413,7 +413,7 @@ public class iGUI : MonoBehaviour
         game.PlayZerkMusic();
 
         //playchangemessage
-        DisplayMessageM("KILL THEM ALL", Color.red, Color.white);
+        ShowMessage("KILL THEM ALL", Color.red, Color.white);
 
         //timescale
         Time.timeScale = 0.8f;        
@@ -439,7 +439,7 @@ public class iGUI : MonoBehaviour
 
         if (game.status != GameState.Fail && game.status != GameState.Victory)
         {
-            DisplayMessageM("HELL YEAH!", Color.red, Color.white);
+            ShowMessage("HELL YEAH!", Color.red, Color.white);
             DisplayMessageText.transform.GetChild(0).GetComponent<UILabel>().text = "Take a breath and unleash hell!";
         }
 
@@ -521,20 +521,20 @@ public class iGUI : MonoBehaviour
             // counter.
             switch (laststreak)
             {
-                case 2: DisplayMessageM("2 KILL STREAK!", Color.white, Color.gray); break;
-                case 5: DisplayMessageM("YOU ARE WARMING UP!", Color.white, Color.blue); break;
-                case 10: DisplayMessageM("EPIC KILLING SPREE!!!", Color.white, Color.yellow); break;
-                case 15: DisplayMessageM("WOW, JUST WOW!!!", Color.yellow, Color.green); break;
-                case 25: DisplayMessageM("WREAKING HAVOC!!!", Color.white, Color.green); break;
-                case 50: DisplayMessageM("UNSTOPPABLE!!!", Color.yellow, Color.red); break;
-                case 100: DisplayMessageM("HOLD MY BEER!", Color.red, Color.red); break;
-                case 150: DisplayMessageM("FLAWLESS...", Color.red, Color.white); break;
-                case 200: DisplayMessageM("HOLY SH*T!!!!!", Color.green, Color.white); break;
+                case 2: ShowMessage("2 KILL STREAK!", Color.white, Color.gray); break;
+                case 5: ShowMessage("YOU ARE WARMING UP!", Color.white, Color.blue); break;
+                case 10: ShowMessage("EPIC KILLING SPREE!!!", Color.white, Color.yellow); break;
+                case 15: ShowMessage("WOW, JUST WOW!!!", Color.yellow, Color.green); break;
+                case 25: ShowMessage("WREAKING HAVOC!!!", Color.white, Color.green); break;
+                case 50: ShowMessage("UNSTOPPABLE!!!", Color.yellow, Color.red); break;
+                case 100: ShowMessage("HOLD MY BEER!", Color.red, Color.red); break;
+                case 150: ShowMessage("FLAWLESS...", Color.red, Color.white); break;
+                case 200: ShowMessage("HOLY SH*T!!!!!", Color.green, Color.white); break;
             }
         }
     }
 
-    private void DisplayMessageM(string text, Color gtop, Color gbottom)
+    private void ShowMessage(string text, Color gtop, Color gbottom)
     {
         NGUITools.SetActive(DisplayMessage, true);
         DisplayMessageText.text = text;
@@ -712,7 +712,7 @@ public class iGUI : MonoBehaviour
     public IEnumerator StartTheGame()
     {
         game.PlayMusic();
-        DisplayMessageM("GAME STARTING!", Color.red, Color.red);
+        ShowMessage("GAME STARTING!", Color.red, Color.red);
         DisplayMessageText.transform.GetChild(0).GetComponent<UILabel>().text = "Stage " + game.stage;
 
         yield return new WaitForSeconds(2f);
