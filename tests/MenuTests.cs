@@ -2,7 +2,7 @@ using UnityEngine;
 using Xunit;
 using Object = UnityEngine.Object;
 
-// Jobs 1-3, 12-14 and 19: menu, help, starting a round, pause and restart, HUD timer, background, links.
+// Menu, help, starting a round, pause and restart, HUD timer, background, links.
 public class MenuTests
 {
 	[Fact]

@@ -7,7 +7,7 @@ using UnityEngine;
 using Xunit;
 using Object = UnityEngine.Object;
 
-// Jobs 16-18: log in and the leaderboard, saving the score, sharing; and the parsing they rest on. Each
+// Log in and the leaderboard, saving the score, sharing; and the parsing they rest on. Each
 // test has its own score server, which the game reaches through the proxy setting.
 public class OnlineTests : IDisposable
 {

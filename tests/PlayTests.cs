@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 using Object = UnityEngine.Object;
 
-// Jobs 4-11 and 15: spawning, swipes, attacks, streaks, berserker, stages, end screens, walls; and the
+// Spawning, swipes, attacks, streaks, berserker, stages, end screens, walls; and the
 // rules they rest on.
 public class PlayTests
 {
